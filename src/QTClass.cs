@@ -170,6 +170,7 @@ namespace GetQT
                                                 else
                                                 {
                                                     fChr[glb_anZigZag[k]] = 999.99F;
+                                                    dGlbSF = 999.99;
                                                 }
                                             }
                                             dSum += dGlbSF;
@@ -214,6 +215,9 @@ namespace GetQT
                                             bDoneQuant[dest] = true;
                                         }
                                     }
+                                    // As in the default case, the loop's i++ then lands on
+                                    // the next marker.
+                                    i += 1 + len;
                                 }
                                 break;
                             default:

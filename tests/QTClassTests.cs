@@ -108,4 +108,26 @@ public class QTClassTests
         Assert.Equal(StdLum, table.QT);
         Assert.Equal(50, table.Quality);
     }
+
+    [Fact]
+    public void ValueOf255DoesNotHideTheNextSegment()
+    {
+        int[] lum = (int[])StdLum.Clone();
+        lum[0] = 255;
+
+        var tables = Process(Dqt((0, lum)), Dqt((1, StdChr)));
+
+        Assert.Equal(new[] { 0, 1 }, tables.Select(t => t.DestID));
+        Assert.Equal(lum, tables[0].QT);
+        Assert.Equal(StdChr, tables[1].QT);
+    }
+
+    [Fact]
+    public void ZeroInChrominanceTableCountsAs999Point99()
+    {
+        int[] chr = (int[])StdChr.Clone();
+        chr[9] = 0;
+
+        Assert.Equal((63 * 100 + 999.99) / 64, Process(Dqt((1, chr))).Single().Scaling, 6);
+    }
 }
