@@ -106,7 +106,7 @@ namespace GetQT
                                     // The length is big-endian and counts its own two bytes, so
                                     // lenb is the payload. One 8-bit table gives a length of 2 +
                                     // 65 = 67.
-                                    int len = (int)data[i + 2] * 0x100 + (int)data[i + 3];
+                                    int len = data[i + 2] * 0x100 + data[i + 3];
                                     int lenb = len - 2;
                                     byte[] temp = new byte[lenb];
                                     Array.Copy(data, i + 4, temp, 0, lenb);
@@ -119,8 +119,8 @@ namespace GetQT
                                         // the four-entry arrays and ends the scan through the
                                         // catch.
                                         int n = temp[j];
-                                        int prec = (int)((n & 0xF0) >> 4);
-                                        int dest = (int)(n & 0xF);
+                                        int prec = (n & 0xF0) >> 4;
+                                        int dest = n & 0xF;
                                         if (prec == 0)
                                             qt.Precision = 8;
                                         else if (prec == 1)
@@ -146,11 +146,11 @@ namespace GetQT
                                             {
                                                 if (src[dest, glb_anZigZag[k]] != 0)
                                                 {
-                                                    fLum[glb_anZigZag[k]] = ((float)glb_anStdQuantLum[glb_anZigZag[k]]) / (float)(src[dest, glb_anZigZag[k]]);
+                                                    fLum[glb_anZigZag[k]] = (float)glb_anStdQuantLum[glb_anZigZag[k]] / src[dest, glb_anZigZag[k]];
                                                     // This is the scale of one coefficient as a
                                                     // percentage of the standard value: 32 against a
                                                     // standard 16 gives 200.
-                                                    dGlbSF = (100.0) * (src[dest, glb_anZigZag[k]]) / (float)glb_anStdQuantLum[glb_anZigZag[k]];
+                                                    dGlbSF = 100.0 * src[dest, glb_anZigZag[k]] / glb_anStdQuantLum[glb_anZigZag[k]];
                                                 }
                                                 else
                                                 {
@@ -164,8 +164,8 @@ namespace GetQT
                                             {
                                                 if (src[dest, glb_anZigZag[k]] != 0)
                                                 {
-                                                    fChr[glb_anZigZag[k]] = ((float)glb_anStdQuantChr[glb_anZigZag[k]]) / (float)(src[dest, glb_anZigZag[k]]);
-                                                    dGlbSF = (100.0) * (src[dest, glb_anZigZag[k]]) / (float)glb_anStdQuantChr[glb_anZigZag[k]];
+                                                    fChr[glb_anZigZag[k]] = (float)glb_anStdQuantChr[glb_anZigZag[k]] / src[dest, glb_anZigZag[k]];
+                                                    dGlbSF = 100.0 * src[dest, glb_anZigZag[k]] / glb_anStdQuantChr[glb_anZigZag[k]];
                                                 }
                                                 else
                                                 {
@@ -198,7 +198,7 @@ namespace GetQT
                                         if (bStd)
                                             dBuff = 100;
                                         else if (dSum <= 100)
-                                            dBuff = (200.0 - ((double)dSum)) / 2;
+                                            dBuff = (200.0 - dSum) / 2;
                                         else
                                             dBuff = 5000.0 / dSum;
                                         dqf[dest] = dBuff;
@@ -224,7 +224,7 @@ namespace GetQT
                                 // Any other marker is treated as having a length field. After the
                                 // loop's i++, i lands on the byte after the segment: FF E0 at 20
                                 // with length 16 resumes at 38.
-                                length = (int)data[i + 2] * 0x100 + (int)data[i + 3];
+                                length = data[i + 2] * 0x100 + data[i + 3];
                                 i = 1 + (i++) + length;
                                 break;
                         }
