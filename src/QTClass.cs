@@ -225,7 +225,7 @@ namespace GetQT
                                 // loop's i++, i lands on the byte after the segment: FF E0 at 20
                                 // with length 16 resumes at 38.
                                 length = data[i + 2] * 0x100 + data[i + 3];
-                                i = 1 + (i++) + length;
+                                i += 1 + length;
                                 break;
                         }
                     }
@@ -235,7 +235,7 @@ namespace GetQT
             catch (Exception)
             {
                 return retQT;
-            };
+            }
         }
     }
 }
