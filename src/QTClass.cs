@@ -80,8 +80,9 @@ namespace GetQT
                 Array.Copy(data, 0, header, 0, 4);
                 // Only SOI followed directly by APP0, APP1, APP14, COM or DQT is accepted.
                 // Anything else yields an empty list.
-                if (!(header[0] == 0xFF && header[1] == 0xD8 && header[2] == 0xFF
-                    && (header[3] == 0xE0 || header[3] == 0xEE || header[3] == 0xFE || header[3] == 0xE1 || header[3] == 0xDB)))
+                if (!(header[0] == 0xFF && header[1] == (byte)JFIFTAG.JFIF_SOI && header[2] == 0xFF
+                    && (header[3] == (byte)JFIFTAG.JFIF_APP0 || header[3] == (byte)JFIFTAG.JFIF_APP14 || header[3] == (byte)JFIFTAG.JFIF_COM
+                        || header[3] == (byte)JFIFTAG.JFIF_APP1 || header[3] == (byte)JFIFTAG.JFIF_DQT)))
                 {
                     return retQT;
                 }
@@ -101,7 +102,7 @@ namespace GetQT
                                 break;
                             //Khung/Bảng lượng tử.
                             case (byte)JFIFTAG.JFIF_DQT:
-                                if (curr == 0xFF && next == 0xDB)
+                                if (curr == 0xFF && next == (byte)JFIFTAG.JFIF_DQT)
                                 {
                                     // The length is big-endian and counts its own two bytes, so
                                     // lenb is the payload. One 8-bit table gives a length of 2 +
