@@ -192,18 +192,18 @@ namespace GetQT
                                         // taken as the mean of squares minus the square of the
                                         // mean.
                                         double dVariance = dSumSquared - dSum * dSum;
-                                        double dBuff;
+                                        double dQuality;
                                         // This inverts the usual quality-to-scale mapping. A mean
                                         // of 50 gives quality 75, a mean of 200 gives 25, and a
                                         // table of all ones counts as 100.
                                         if (bStd)
-                                            dBuff = 100;
+                                            dQuality = 100;
                                         else if (dSum <= 100)
-                                            dBuff = (200.0 - dSum) / 2;
+                                            dQuality = (200.0 - dSum) / 2;
                                         else
-                                            dBuff = 5000.0 / dSum;
-                                        dqf[dest] = dBuff;
-                                        qt.Quality = dBuff;
+                                            dQuality = 5000.0 / dSum;
+                                        dqf[dest] = dQuality;
+                                        qt.Quality = dQuality;
                                         qt.Scaling = dSum;
                                         qt.variance = dVariance;
 
