@@ -109,8 +109,8 @@ namespace GetQT
                                     // 65 = 67.
                                     int len = data[i + 2] * 0x100 + data[i + 3];
                                     int lenb = len - 2;
-                                    byte[] temp = new byte[lenb];
-                                    Array.Copy(data, i + 4, temp, 0, lenb);
+                                    byte[] payload = new byte[lenb];
+                                    Array.Copy(data, i + 4, payload, 0, lenb);
                                     for (int j = 0; j < lenb; j++)
                                     {
                                         QuantizationTable qt = new QuantizationTable();
@@ -119,7 +119,7 @@ namespace GetQT
                                         // and the low nibble is the slot. A slot above 3 overflows
                                         // the four-entry arrays and ends the scan through the
                                         // catch.
-                                        int n = temp[j];
+                                        int n = payload[j];
                                         int prec = (n & 0xF0) >> 4;
                                         int dest = n & 0xF;
                                         if (prec == 0)
@@ -133,9 +133,9 @@ namespace GetQT
                                         float[] fChr = new float[64];
                                         for (int k = 0; k < 64; k++)
                                         {
-                                            int val = temp[j + 1 + k];
+                                            int val = payload[j + 1 + k];
                                             if (prec == 1)
-                                                val = (temp[j + 1 + k * 2] << 8) | temp[j + k * 2 + 2];
+                                                val = (payload[j + 1 + k * 2] << 8) | payload[j + k * 2 + 2];
                                             // Values arrive in zigzag order, and glb_anZigZag
                                             // turns the k-th one into a row-major index. For
                                             // example, k = 2 lands at 8 (row 1, column 0).
